@@ -1,4 +1,4 @@
-using MapGenerator;
+using static MapGenerator;
 using NavMeshPlus.Components;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using MapGenerator;
+using static MapGenerator;
 using UnityEngine;
 
 public class Mine : Building
