@@ -223,6 +223,7 @@ public class Building : TileBehaviour
             working = false;
             constructing = false;
             resourceManager.ResourceIncomeIncrease(resourceType, -income);
+            villager = null;
         }
     }
 

@@ -43,6 +43,7 @@ public class EraManager : MonoBehaviour
         eraNum++;
         eraName.text = "Поколение " + eraNames[eraNum];
         time = 0;
+        units = GameObject.FindGameObjectsWithTag("Unit");
         foreach (GameObject unit in units)
         {
             Destroy(unit);
