@@ -97,7 +97,7 @@ public class MapGenerator : MonoBehaviour
         
         UnityEngine.Random.InitState(seed);
         
-        forestVsSpruce = UnityEngine.Random.Range(0, forestSettings.clustersCount);
+        forestVsSpruce = UnityEngine.Random.Range(1, forestSettings.clustersCount);
         minDist = minDistInTiles * 0.32f;
         gridObject = GameObject.Find("Grid").transform;
         tiles = new TileType[mapSize, mapSize];
