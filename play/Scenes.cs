@@ -73,7 +73,7 @@ public static class Scenes
             })
             .Set("dirtDecayIterations", 20)
             .Set("stoneSettings", new TileSettings { clustersCount = 3, minHeight = 0.45f, chance = 0.3f })
-            .Set("forestSettings", new TileSettings { clustersCount = 4, minHeight = 0.45f, chance = 0.4f })
+            .Set("forestSettings", new TileSettings { clustersCount = 2, minHeight = 0.45f, chance = 0.4f })
             .Set("goldSettings", new TileSettings { clustersCount = 2, minHeight = 0.5f, chance = 0.3f })
             .Set("riverCount", 2);
 
@@ -96,9 +96,9 @@ public static class Scenes
         menu.transform.position = closed.transform.position = new Vector3(960, -200);
         menu.GetComponent<BuildMenu>().Set("pointOpen", open).Set("pointClose", closed);
         Entry<Farm>(menu, "Ферма", ResourceType.food, 2, (ResourceType.wood, 4));
-        Entry<House>(menu, "Дом", ResourceType.food, 0, (ResourceType.wood, 5), (ResourceType.stone, 2));
-        Entry<Barn>(menu, "Амбар", ResourceType.food, 0, (ResourceType.wood, 6));
-        Entry<Market>(menu, "Рынок", ResourceType.gold, 3, (ResourceType.wood, 5), (ResourceType.gold, 5));
+        Entry<House>(menu, "Дом", ResourceType.food, 0, (ResourceType.wood, 3), (ResourceType.stone, 2));
+        Entry<Barn>(menu, "Амбар", ResourceType.food, 0, (ResourceType.wood, 4));
+        Entry<Market>(menu, "Рынок", ResourceType.gold, 3, (ResourceType.wood, 2), (ResourceType.gold, 5));
         Entry<Mine>(menu, "Шахта", ResourceType.stone, 2, (ResourceType.wood, 4));
         Entry<Sawmill>(menu, "Лесопилка", ResourceType.wood, 2, (ResourceType.stone, 4));
 
@@ -120,7 +120,9 @@ public static class Scenes
         GameObject phrase = Ui("Phrase", typeof(TextMeshProUGUI));
         phrase.transform.parent = window.transform;
         string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Case_study", "ElderDialogueData.json"));
-        new GameObject("Elder", typeof(Animator), typeof(SpriteRenderer), typeof(ElderBehaviour)).GetComponent<ElderBehaviour>()
+        var elder = new GameObject("Elder", typeof(Animator), typeof(SpriteRenderer), typeof(ElderBehaviour));
+        elder.GetComponent<Animator>().SetBool("invisible", true);
+        elder.GetComponent<ElderBehaviour>()
             .Set("phraseField", phrase.GetComponent<TextMeshProUGUI>())
             .phrases = JsonSerializer.Deserialize<ElderDialogueData>(json, new JsonSerializerOptions { IncludeFields = true });
     }

@@ -15,6 +15,8 @@ public static class Session
 
     public static void Start(int seed)
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Engine.quit = false;
         Scenes.Register(seed);
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         Engine.Step(FrameStep);
@@ -121,6 +123,8 @@ public static class Session
         if (camera != null) Print($"Камера: {(Vector2)camera.transform.position}, размер {camera.orthographicSize:F2}");
         GameObject pointer = GameObject.Find("TilePointer");
         if (pointer != null) Print($"Указатель: {(Vector2)pointer.transform.position}, цвет {pointer.GetComponent<SpriteRenderer>().color}");
+        GameObject elder = GameObject.Find("Elder");
+        if (elder != null) Print($"Старейшина: {(Vector2)elder.transform.position}, {(elder.GetComponent<Animator>().GetBool("invisible") ? "скрыт" : "виден")}");
         foreach (GameObject unit in GameObject.FindGameObjectsWithTag("Unit"))
         {
             var move = unit.GetComponent<UnitMovement>();
