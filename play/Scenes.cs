@@ -109,8 +109,7 @@ public static class Scenes
         for (int i = 0; i < 3; i++)
             Unit(new GameObject($"Unit {i}", UnitParts)).transform.position = new Vector3(0.1f * (i - 1), 0, -1);
 
-        Ui("DescriptionPanel", typeof(Image), typeof(DescriptionPanel));
-        Ui("Name", typeof(TextMeshProUGUI));
+        Ui("Name", typeof(TextMeshProUGUI)).transform.parent = Ui("DescriptionPanel", typeof(Image), typeof(DescriptionPanel)).transform;
         Ui("HappinessIcon", typeof(Image), typeof(HappinessStat)).GetComponent<HappinessStat>()
             .Set("resourceManager", manager).Set("sprites", Blanks("happiness", 5));
         new GameObject("EventSystem", typeof(EventSystem));

@@ -99,7 +99,7 @@ namespace UnityEngine
             if (target - current > 0 == output > target)
             {
                 output = target;
-                velocity = dt > 0 ? (output - target) / dt : 0;
+                velocity = 0;
             }
             return output;
         }
