@@ -46,7 +46,7 @@ public static class Scenes
             .GetComponent<TestMove>().Start = start;
     }
 
-    static void Game(int seed)
+    public static void Game(int seed)
     {
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraMovement)) { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 0, -10);

@@ -22,12 +22,22 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void Generation_finishes_for_seeds_whose_forest_split_draws_zero()
+    public void Generation_finishes_when_the_forest_split_leaves_a_kind_without_clusters()
     {
         foreach (int seed in new[] { 1, 3, 5 })
         {
             NewGame(seed);
             Assert.Contains("Генерация завершена!", log);
         }
+
+        // A single forest cluster: it goes to the forest, and the spruce forest gets none.
+        Session.Start(7);
+        Engine.RegisterScene(1, () =>
+        {
+            Scenes.Game(7);
+            GameObject.Find("Grid").GetComponent<MapGenerator>().Set("forestSettings", new TileSettings { clustersCount = 1, minHeight = 0.45f, chance = 0.4f });
+        });
+        Do("key E", "press Play", "wait 10");
+        Assert.Contains("Генерация завершена!", log);
     }
 }

@@ -124,7 +124,7 @@ public class MapGenerator : MonoBehaviour
         yield return Decay(TileType.stone, stoneSettings.chance, UnityEngine.Random.Range(minStoneAndGoldDecayCount * stoneSettings.clustersCount, maxStoneAndGoldCount * stoneSettings.clustersCount));
         yield return Decay(TileType.gold,goldSettings.chance, UnityEngine.Random.Range(minStoneAndGoldDecayCount * goldSettings.clustersCount, maxStoneAndGoldCount * goldSettings.clustersCount));
         yield return Decay(TileType.forest, forestSettings.chance, UnityEngine.Random.Range(minForestDecayCount * forestSettings.clustersCount, maxForestDecayCount * forestSettings.clustersCount));
-        yield return Decay(TileType.spruceForest, forestSettings.chance, UnityEngine.Random.Range(minForestDecayCount * forestSettings.clustersCount, maxForestDecayCount * forestSettings.clustersCount));
+        yield return Decay(TileType.spruceForest, forestSettings.chance, forestSettings.clustersCount == forestVsSpruce ? 0 : UnityEngine.Random.Range(minForestDecayCount * forestSettings.clustersCount, maxForestDecayCount * forestSettings.clustersCount));
         
         yield return RockSpawn();
         
