@@ -175,12 +175,12 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Each_era_replaces_the_villagers_with_a_fifth_of_the_happiness()
+    public void Each_era_replaces_the_villagers_with_a_fifth_of_the_happiness_and_the_names_start_over()
     {
         NewGame();
         Do("wait 20");
         Assert.StartsWith("EraBar: картинка -, заполнение 0.5", Shown("EraBar"));
-        foreach ((string era, int people) in new[] { ("Бета", 10), ("Гамма", 20) })
+        foreach ((string era, int people) in new[] { ("Бета", 10), ("Гамма", 20), ("Дельта", 30), ("Эпсилон", 40), ("Альфа", 50) })
         {
             Do(era == "Бета" ? "wait 30.5" : "wait 60");
             Assert.Equal($"EraName: «Поколение {era}»", Shown("EraName"));

@@ -41,7 +41,7 @@ public class EraManager : MonoBehaviour
     private void NewEra()
     {
         eraNum++;
-        eraName.text = "Поколение " + eraNames[eraNum];
+        eraName.text = "Поколение " + eraNames[eraNum % eraNames.Length];
         time = 0;
         units = GameObject.FindGameObjectsWithTag("Unit");
         foreach (GameObject unit in units)
