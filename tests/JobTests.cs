@@ -154,7 +154,15 @@ public class JobTests : GameTest
 
         Do(At("click", farm), At("click", market), "wait 12");
         Assert.Equal("FoodIncomeText: « +0»", Shown("FoodIncomeText"));
+        Assert.Equal("GoldIncomeText: « +3»", Shown("GoldIncomeText"));
         Assert.Equal(new[] { "FoodText: «12»", "WoodText: «6»", "StoneText: «12»", "GoldText: «8»" }, Stock());
+
+        // The market's worker leaves it, builds part of a new farm, leaves that too and goes back to the old farm.
+        Vector3 unfinished = Nearest(TileType.dirt);
+        Do("press Farm", At("click", unfinished), At("click", market), At("click", unfinished), "wait 2", At("click", unfinished), At("click", farm), "wait 3");
+        Assert.EndsWith("спрайт farm_1, цвет RGBA(1.000, 1.000, 1.000, 1.000)", Shown("building", Where(unfinished)));
+        Assert.Equal("GoldIncomeText: « +0»", Shown("GoldIncomeText"));
+        Assert.Equal("FoodIncomeText: « +2»", Shown("FoodIncomeText"));
     }
 
     string[] Stock() => new[] { "Food", "Wood", "Stone", "Gold" }.Select(resource => Shown(resource + "Text:")).ToArray();

@@ -222,7 +222,8 @@ public class Building : TileBehaviour
         {
             working = false;
             constructing = false;
-            resourceManager.ResourceIncomeIncrease(resourceType, -income);
+            if (constructed)
+                resourceManager.ResourceIncomeIncrease(resourceType, -income);
             villager = null;
         }
     }

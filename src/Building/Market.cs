@@ -16,4 +16,10 @@ public class Market : Building
             }
         }
     }
+
+    protected override void OnConstructed()
+    {
+        base.OnConstructed();
+        resourceManager.ResourceIncomeIncrease(resourceType, income);
+    }
 }
