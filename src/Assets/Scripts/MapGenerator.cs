@@ -156,20 +156,20 @@ public class MapGenerator : MonoBehaviour
     private IEnumerator RiverLive()
     {
         Vector2Int[] riverStartPoints = new Vector2Int[riverCount];
-        int whots = 0;
+        int riverStartCount = 0;
         for (int i = 0; i < mapSize; i++)
         {
             for (int j = 0; j < mapSize; j++)
             {
                 if (tiles[i, j] == TileType.riverStart)
                 {
-                    riverStartPoints[whots] = new(i, j);
-                    whots++;
+                    riverStartPoints[riverStartCount] = new(i, j);
+                    riverStartCount++;
                 }
             }
         }
 
-        for(int h = 0; h < whots; h ++)
+        for(int h = 0; h < riverStartCount; h ++)
         {
             Vector2Int nearestWaterTile = FindNearestWater(riverStartPoints[h].x, riverStartPoints[h].y);
             int attempts = 0;
@@ -198,9 +198,9 @@ public class MapGenerator : MonoBehaviour
 
     private Vector2Int GetBestNeighbor(int x, int y, Vector2Int nearestWater)
     {
-        int[,] evenOffsets = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { -1, 1 }, { 0, -1 }, { -1, -1 } };
-        int[,] oddOffsets = { { 1, 0 }, { -1, 0 }, { 1, 1 }, { 0, 1 }, { 1, -1 }, { 0, -1 } };
-        int[,] offsets = y % 2 == 0 ? oddOffsets : evenOffsets;
+        int[,] oddOffsets = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { -1, 1 }, { 0, -1 }, { -1, -1 } };
+        int[,] evenOffsets = { { 1, 0 }, { -1, 0 }, { 1, 1 }, { 0, 1 }, { 1, -1 }, { 0, -1 } };
+        int[,] offsets = y % 2 == 0 ? evenOffsets : oddOffsets;
 
         // Храним возможных соседей с расстоянием до воды
         var possibleMoves = new List<(Vector2Int position, float distance)>();
@@ -442,7 +442,7 @@ public class MapGenerator : MonoBehaviour
     {
         TileType[,] tilesCp = (TileType[,])tiles.Clone();
 
-        for (int ok = 0; ok < count; ok++)
+        for (int iteration = 0; iteration < count; iteration++)
         {
             for (int i = 0; i < mapSize; i++)
             {
