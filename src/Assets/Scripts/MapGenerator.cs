@@ -404,7 +404,7 @@ public class MapGenerator : MonoBehaviour
             }
         }
 
-        tiles = (TileType[,])newTiles.Clone();
+        tiles = newTiles;
         
         Generate(tiles);
         yield return new WaitForSeconds(0.05f);
@@ -570,8 +570,7 @@ public class MapGenerator : MonoBehaviour
         unchecked
         {
             // Используем простую хэш-функцию на основе произведения
-            int hash = pos.x * 73856093 ^ pos.y * 19349663 ^ seed * 83492791;
-            return hash;
+            return pos.x * 73856093 ^ pos.y * 19349663 ^ seed * 83492791;
         }
     }
 
@@ -579,13 +578,12 @@ public class MapGenerator : MonoBehaviour
     {
         int count = 0;
         Vector2Int[] offsets = GetNeighborOffsets(y);
-        Vector2Int pos = new Vector2Int(x, y);
 
         for (int i = 0; i < 6; i++)
         {
             Vector2Int offset = offsets[i];
-            int nx = pos.x + offset.x;
-            int ny = pos.y + offset.y;
+            int nx = x + offset.x;
+            int ny = y + offset.y;
             
             if (nx >= 0 && nx < mapSize && ny >= 0 && ny < mapSize)
             {
