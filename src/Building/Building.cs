@@ -172,8 +172,8 @@ public class Building : TileBehaviour
                 resourceManager.ResourceDecrease(i.Key, i.Value);
             }
             AudioManager.PlaySound(AudioManager.SoundType.build);
-            GameObject houseClone = Instantiate(prefab, buildPosition.position, buildPosition.rotation, gridObject.transform);
-            houseClone.name = $"building {buildingID}";
+            GameObject buildingClone = Instantiate(prefab, buildPosition.position, buildPosition.rotation, gridObject.transform);
+            buildingClone.name = $"building {buildingID}";
             buildingID++;
             Destroy(buildPosition.gameObject);
             Debug.Log("Строюсь");
@@ -250,7 +250,7 @@ public class Building : TileBehaviour
         working = true;
     }
 
-    protected virtual void EveryThrirtySeconds()
+    protected virtual void EveryThirtySeconds()
     {
 
     }
