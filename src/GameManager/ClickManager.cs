@@ -17,7 +17,7 @@ public class ClickManager : MonoBehaviour
             TilePointer.transform.position = new Vector3(1000, 1000, 0);
             return;
         }
-        if (UnityEngine.Input.GetMouseButtonDown(0))
+        if (Input.GetMouseButtonDown(0))
         {
             if (hit.collider != null)
             {
